@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="dtocstatus.aspx.cs" Inherits="FrontEnd_DToCStatus" %>
