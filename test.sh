@@ -35,6 +35,12 @@ check "type=1 without enct is plain" "$D1" -d 'type=1&PRODUCTNAME=TWS&DEALERID=D
 check "no matching row" '' -d 'PRODUCTNAME=TWS&DEALERID=NONE'
 check "undecryptable type=2 writes nothing" '' -d 'type=2&enct=not-base64'
 
+if [[ $(curl -sG -o /dev/null -w '%{content_type}' "$url" -d 'PRODUCTNAME=TWS&DEALERID=D1' --data-urlencode 'colsep=|') == text/plain* ]]; then
+    passed=$((passed + 1))
+else
+    failed=$((failed + 1)); echo 'FAIL the answer, separators included, is plain text'
+fi
+
 log=$(cat src/App_Data/log.txt 2>/dev/null)
 if [ "$(grep -c 'DBPWD=\*\*\*\*' <<<"$log")" = 3 ] && ! grep -q s3cret <<<"$log" && grep -q 'FE.Page_Load.*FormatException' <<<"$log"; then
     passed=$((passed + 1))

@@ -141,6 +141,7 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                 Dictionary<string, string> setKeyAndValue = new Dictionary<string, string>();
                 String connetionString = string.Empty;
                 connetionString = GenericConfigManager.ODIN_CONN_STRING;
+                Page.Response.ContentType = "text/plain";
 
                 if (PRODUCTNAME == "TWS")
                 {
