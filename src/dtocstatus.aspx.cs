@@ -187,6 +187,8 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
             catch (Exception ex)
             {
                 LogWriter.WriteLog("DToCStatus.aspx", "Page_Load", ex.ToString(), "FE");
+                Page.Response.StatusCode = 500;
+                return false;
             }
         }
         return true;
