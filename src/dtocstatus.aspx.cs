@@ -138,14 +138,12 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                         dtNew.Columns.Add(RequestInputValue[i].Trim().ToString());
                     }
                 }
-                Dictionary<string, string> setKeyAndValue = new Dictionary<string, string>();
-                String connetionString = string.Empty;
-                connetionString = GenericConfigManager.ODIN_CONN_STRING;
+                string connectionString = GenericConfigManager.ODIN_CONN_STRING;
                 Page.Response.ContentType = "text/plain";
 
                 if (PRODUCTNAME == "TWS")
                 {
-                    var dbObj = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(connetionString, true);
+                    var dbObj = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(connectionString, true);
                     var dataSet = dbObj.ExecuteDataSet("stp_DTCStatus", DEALERID, GROUPID);
                     if (dataSet != null && dataSet.Tables[0].Rows.Count > 0)
                     {
@@ -160,7 +158,7 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                 }
                 else
                 {
-                    var dbObj = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(connetionString, true);
+                    var dbObj = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(connectionString, true);
                     var dataSet = dbObj.ExecuteDataSet("stp_DTCStatus");
                     if (dataSet != null && dataSet.Tables[0].Rows.Count > 0)
                     {
