@@ -40,12 +40,12 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
         {
             try
             {
-                string type = Convert.ToString(Request.QueryString["type"]);
+                string type = Request.QueryString["type"];
                 if (type == "1" || type == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string strEncrypted = Convert.ToString(Request.QueryString["enct"]);
+                        string strEncrypted = Request.QueryString["enct"];
 
                         if (type == "1")
                         {
@@ -135,7 +135,7 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                 {
                     for (int i = 0; i < RequestInputValue.Length; i++)
                     {
-                        dtNew.Columns.Add(RequestInputValue[i].Trim().ToString());
+                        dtNew.Columns.Add(RequestInputValue[i].Trim());
                     }
                 }
                 string connectionString = GenericConfigManager.ODIN_CONN_STRING;
@@ -147,7 +147,7 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                     var dataSet = dbObj.ExecuteDataSet("stp_DTCStatus", DEALERID, GROUPID);
                     if (dataSet != null && dataSet.Tables[0].Rows.Count > 0)
                     {
-                        strRes = FECommonMethod.ProcessDataTable(dataSet.Tables[0], Convert.ToString(colsep), Convert.ToString(rowsep));
+                        strRes = FECommonMethod.ProcessDataTable(dataSet.Tables[0], colsep, rowsep);
                         Page.Response.Write(strRes);
                         return true;
                     }
@@ -168,11 +168,11 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                             dtNew.Rows.Add(drNew);
                             for (int i = 0; i < RequestInputValue.Length; i++)
                             {
-                                dtNew.Rows[j][RequestInputValue[i].Trim().ToString()] = dataSet.Tables[0].Rows[j][RequestInputValue[i].Trim().ToString()];
+                                dtNew.Rows[j][RequestInputValue[i].Trim()] = dataSet.Tables[0].Rows[j][RequestInputValue[i].Trim()];
                             }
                         }
 
-                        strRes = FECommonMethod.ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                        strRes = FECommonMethod.ProcessDataTable(dtNew, colsep, rowsep);
                         Page.Response.Write(strRes);
                         return true;
                     }
