@@ -128,14 +128,12 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                     rowsep = (nvQS["rowsep"].Trim());
                 }
 
-                string RequestInputs = colSeq.Trim();
-
-                string[] RequestInputValue = RequestInputs.Split(new Char[] { '|' });
-                if (RequestInputValue.Length > 1)
+                string[] columnNames = colSeq.Trim().Split(new Char[] { '|' });
+                if (columnNames.Length > 1)
                 {
-                    for (int i = 0; i < RequestInputValue.Length; i++)
+                    for (int i = 0; i < columnNames.Length; i++)
                     {
-                        dtNew.Columns.Add(RequestInputValue[i].Trim());
+                        dtNew.Columns.Add(columnNames[i].Trim());
                     }
                 }
                 string connectionString = GenericConfigManager.ODIN_CONN_STRING;
@@ -166,9 +164,9 @@ public partial class FrontEnd_DToCStatus : System.Web.UI.Page
                         {
                             DataRow drNew = dtNew.NewRow();
                             dtNew.Rows.Add(drNew);
-                            for (int i = 0; i < RequestInputValue.Length; i++)
+                            for (int i = 0; i < columnNames.Length; i++)
                             {
-                                dtNew.Rows[j][RequestInputValue[i].Trim()] = dataSet.Tables[0].Rows[j][RequestInputValue[i].Trim()];
+                                dtNew.Rows[j][columnNames[i].Trim()] = dataSet.Tables[0].Rows[j][columnNames[i].Trim()];
                             }
                         }
 
